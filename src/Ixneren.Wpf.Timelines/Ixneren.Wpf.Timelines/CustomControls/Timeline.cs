@@ -216,6 +216,9 @@ namespace Ixneren.Wpf.Timelines.CustomControls
 
         private void DrawTimeBar(DrawingContext dc)
         {
+            Pen penRectangle = new Pen(new SolidColorBrush(Colors.DarkGray), 1);
+            Rect bar = new Rect(new Point(5, ActualHeight - 45), new Size(ActualWidth - 10, 20));
+            dc.DrawRoundedRectangle(new SolidColorBrush(Colors.LightGray), penRectangle, bar, 3, 3);
         }
 
         private void DrawScrollAndZoomBar(DrawingContext dc)
