@@ -202,7 +202,7 @@ namespace Ixneren.Wpf.Timelines.ViewModels
     void CancelTimelineItemsGroup()
     {
       GroupPropertiesIsOpen = false;
-      LoadGroups(SelectedItemsGroup != null ? SelectedItemsGroup.Filename : null);
+      LoadGroups(SelectedItemsGroup?.Filename);
     }
 
     void DeleteTimelineItemsGroup()
@@ -278,7 +278,7 @@ namespace Ixneren.Wpf.Timelines.ViewModels
     void CancelTimelineItem()
     {
       ItemPropertiesIsOpen = false;
-      LoadGroups(SelectedItemsGroup != null ? SelectedItemsGroup.Filename : null);
+      LoadGroups(SelectedItemsGroup?.Filename);
     }
   }
 }
