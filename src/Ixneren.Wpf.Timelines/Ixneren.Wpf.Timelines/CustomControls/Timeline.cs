@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Xml.Serialization;
@@ -211,7 +212,7 @@ namespace Ixneren.Wpf.Timelines.CustomControls
 
         private double CalculateXPos(DateTime dateTime)
         {
-            return (dateTime.Subtract(firstDate).Days - timeSpan.Days * TimelineSelectionStartPercent / 100) / timeSpan.Days * (ActualWidth - itemSize.Width - 10) / (TimelineSelectionEndPercent - TimelineSelectionStartPercent) * 100;
+            return (dateTime.Subtract(firstDate).TotalDays - timeSpan.TotalDays * TimelineSelectionStartPercent / 100) / timeSpan.TotalDays * (ActualWidth - itemSize.Width - 10) / (TimelineSelectionEndPercent - TimelineSelectionStartPercent) * 100;
         }
 
         private void DrawTimeBar(DrawingContext dc)
@@ -417,14 +418,29 @@ namespace Ixneren.Wpf.Timelines.CustomControls
         {
             base.OnMouseLeave(e);
             TimelineSelectionDraggingEnded();
+            Mouse.OverrideCursor = null;
             e.Handled = true;
         }
 
         public static void OnEventsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is INotifyCollectionChanged oldItems)
+            {
+                oldItems.CollectionChanged -= ((Timeline)d).OnTimelineItemsCollectionChanged;
+            }
+            if (e.NewValue is INotifyCollectionChanged newItems)
+            {
+                newItems.CollectionChanged += ((Timeline)d).OnTimelineItemsCollectionChanged;
+            }
             ((Timeline)d).InitTimelineItems();
             ((Timeline)d).InvalidateVisual(); //redraw
             ((Timeline)d).MinWidth = 2 * ((Timeline)d).itemSize.Width + 20; //At least two Items must be visible
+        }
+
+        private void OnTimelineItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            InitTimelineItems();
+            InvalidateVisual(); //redraw
         }
     }
 }
