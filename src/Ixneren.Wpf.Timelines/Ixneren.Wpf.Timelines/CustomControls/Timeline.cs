@@ -82,8 +82,7 @@ namespace Ixneren.Wpf.Timelines.CustomControls
                 }
                 if (firstDate == lastDate) // only one event
                 {
-                    TimeSpan t = firstDate.Subtract(DateTime.MinValue);
-                    if (t.Days > 365)
+                    if (firstDate.Subtract(DateTime.MinValue).Days > 365)
                     {
                         firstDate = firstDate.AddDays(-365);
                     }
@@ -154,7 +153,6 @@ namespace Ixneren.Wpf.Timelines.CustomControls
             double yPos = 0;
             List<double> rightMostPosOfEventsInRows = new List<double>();
             int currentRow = 0;
-            double colWidth;
 
             // Init columns
             if (timelineItemsSorted != null)
@@ -164,10 +162,9 @@ namespace Ixneren.Wpf.Timelines.CustomControls
                     xPos = CalculateXPos(ev.Date);
                     yPos = ActualHeight - itemSize.Height - 75;
                     currentRow = 0;
-                    foreach (double col in rightMostPosOfEventsInRows)
+                    foreach (double rightMostPos in rightMostPosOfEventsInRows)
                     {
-                        colWidth = col;
-                        if (xPos > colWidth)
+                        if (xPos > rightMostPos)
                         {
                             break;
                         }
@@ -188,8 +185,7 @@ namespace Ixneren.Wpf.Timelines.CustomControls
                 // Draw events
                 foreach (TimelineItem ev in timelineItemsSorted.OrderBy(c => c.Rect.Y))
                 {
-                    Rect r = ev.Rect;
-                    if (r.X + itemSize.Width > 0 & ev.Rect.X < ActualWidth)
+                    if (ev.Rect.X + itemSize.Width > 0 & ev.Rect.X < ActualWidth)
                     {
                         if (ev.IsPointed)
                         {
@@ -203,7 +199,7 @@ namespace Ixneren.Wpf.Timelines.CustomControls
                         dc.DrawText(ev.ftTitle, new Point(ev.Rect.X + 2, ev.Rect.Y));
                         dc.DrawText(ev.ftDate, new Point(ev.Rect.X + 2, ev.Rect.Y + 14));
                         dc.DrawText(ev.ftDescription, new Point(ev.Rect.X + 2, ev.Rect.Y + 26));
-                        ev.Pointer = new Rect(ev.Rect.X + itemSize.Width / 2 - 0, ev.Rect.Y + itemSize.Height, 0, ActualHeight - ev.Rect.Y - itemSize.Height - 45);
+                        ev.Pointer = new Rect(ev.Rect.X + itemSize.Width / 2, ev.Rect.Y + itemSize.Height, 0, ActualHeight - ev.Rect.Y - itemSize.Height - 45);
                         dc.DrawRectangle(gb, penRect, ev.Pointer);
                     }
                 }
@@ -293,13 +289,13 @@ namespace Ixneren.Wpf.Timelines.CustomControls
                 }
                 else //Doubleclick on empty
                 {
-                    var item1 = new TimelineItem();
-                    item1.Date = DateTime.Now;
-                    item1.Title = string.Empty;
-                    item1.Description = string.Empty;
+                    var newItem = new TimelineItem();
+                    newItem.Date = DateTime.Now;
+                    newItem.Title = string.Empty;
+                    newItem.Description = string.Empty;
                     if (AddItemCommand != null)
                     {
-                        AddItemCommand.Execute(item1);
+                        AddItemCommand.Execute(newItem);
                     }
                 }
             }
@@ -314,8 +310,7 @@ namespace Ixneren.Wpf.Timelines.CustomControls
             }
             foreach (var item in TimelineItems)
             {
-                Rect r = item.Rect;
-                if (r.Contains(point) || item.Pointer.Contains(point))
+                if (item.Rect.Contains(point) || item.Pointer.Contains(point))
                 {
                     return item;
                 }
