@@ -114,9 +114,9 @@ namespace Ixneren.Wpf.Timelines.DAL
       doc.XmlResolver = null;
       doc.Load(_filesFolder + filename);
       XmlNode docElement = doc.DocumentElement;
-      XmlNodeList xmlView = doc.SelectNodes(@"/timeline/item");
+      XmlNodeList itemNodes = doc.SelectNodes(@"/timeline/item");
 
-      foreach (XmlNode node in xmlView)
+      foreach (XmlNode node in itemNodes)
       {
         docElement.RemoveChild(node);
       }
@@ -167,22 +167,22 @@ namespace Ixneren.Wpf.Timelines.DAL
       XmlDocument doc = new XmlDocument();
       doc.XmlResolver = null;
       doc.Load(_filesFolder + filename);
-      XmlNodeList xmlView = doc.SelectNodes(@"/timeline/item");
+      XmlNodeList itemNodes = doc.SelectNodes(@"/timeline/item");
 
       int itemId = 0;
-      TimelineItem link;
+      TimelineItem timelineItem;
 
-      foreach (XmlNode node in xmlView)
+      foreach (XmlNode node in itemNodes)
       {
         itemId++;
-        link = new TimelineItem() 
+        timelineItem = new TimelineItem() 
         { 
           ItemId = itemId, 
           Title = node["title"].InnerText, 
           Date = DateTime.Parse(node["date"].InnerText), 
           Description = node["description"].InnerText
         };
-        TimelineItems.Add(link);
+        TimelineItems.Add(timelineItem);
       }
       return TimelineItems;
     }
